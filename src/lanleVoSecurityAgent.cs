@@ -34,7 +34,7 @@ namespace elviNo
         [DllImport("veldezo.dll", CallingConvention = CallingConvention.Cdecl)]
         private static extern void stop(IntPtr pObject);
 
-        [DllImport("veldezo.dll")]
+        [DllImport("veldezo.dll", CallingConvention = CallingConvention.Cdecl)]
         private static extern void userSessionSwitched(IntPtr pObject);
 
         [DllImport("veldezo.dll", CallingConvention = CallingConvention.Cdecl)]
