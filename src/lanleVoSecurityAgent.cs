@@ -99,7 +99,7 @@ namespace elviNo
             int bypassLocalDestinations, int urlCacheSize, int cacheExpirationMinutes, int enableCleanImageSearch, int useHttpTunneling, int useSslCompatability, int outlook365Bypass, int webExBypass,
             int alwaysLocal, int localSslAgent, string localGatewayHost, int localGatewayPort, int localGatewaySslPort, string localHostSecurityKey, int useSsl, int enableIpv6, string runtimeMode, int computerOverridesUser, int logLevel, int enforceTrafficThroughGateway, string additionalGatewaySubnets, string additionalProxyBypass, int encryptionRegistration)
         {
-            // Positional: P/Invoke binds arguments by position, not name, so this order must match
+            // P/Invoke binds arguments by position, not name, so this order must match
             // the native export exactly. Swapping two ints or two strings still compiles.
             return start(m_pNativeObject, version, outsideNetworkIp, blockOnCommunicationFailure, validateSsl, sslCertificateDirectory, sslCaFilePath, blockPageHost,
                 computerName, hid, username, groups, gatewayHost, gatewayPort, gatewaySslPort, securityKey, enforceSafeSearch,
